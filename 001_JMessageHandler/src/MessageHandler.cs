@@ -163,9 +163,10 @@ namespace J_MessageHandler
             }
             else
             {
-                // This can also run when only the subscriber is missing. In that case
-                // _currentMessage is null here.
-                _debug.PrintLine("SendNextMessage: " + _currentMessage.Message);
+                // This can also run when only the subscriber is missing, with _currentMessage
+                // null, so the item just waits in the queue.
+                if (null != _currentMessage)
+                    _debug.PrintLine("SendNextMessage: " + _currentMessage.Message);
                 _debug.PrintLine("Busy");
             }
         }
