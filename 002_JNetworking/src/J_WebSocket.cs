@@ -432,7 +432,7 @@ namespace J_Networking
                                     {
                                         secondaryBuffer[posInSecondaryBuffer] = RXBuffer[i];
                                         if (masked)
-                                            secondaryBuffer[posInSecondaryBuffer] = (byte)(secondaryBuffer[newPosCrypto] ^ mask[newPosCrypto % 4]);
+                                            secondaryBuffer[posInSecondaryBuffer] = (byte)(secondaryBuffer[posInSecondaryBuffer] ^ mask[newPosCrypto % 4]);
 
                                     }
                                 }
