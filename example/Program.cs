@@ -57,9 +57,32 @@ namespace Example
                     webSocket.OnPong += s => Console.WriteLine("OnPong");
                     RunSocket(webSocket, s => webSocket.ConnectTo(args[1], int.Parse(args[2]), args[3]), webSocket.SendPing);
                     return 0;
+                case "module":
+                    if (args.Length != 4)
+                        break;
+                    RunModule(args[1], args[2], args[3]);
+                    return 0;
             }
-            Console.WriteLine("Usage: get URL [USER PASSWORD] | post URL DATA | serve PORT | tcp HOST PORT | udp HOST PORT | ws HOST PORT PATH");
+            Console.WriteLine("Usage: get URL [USER PASSWORD] | post URL DATA | serve PORT | tcp HOST PORT | udp HOST PORT | ws HOST PORT PATH | module IP PORT MODEL");
             return 1;
+        }
+
+        /// <summary>
+        /// Starts the DALVARIX module as its host does, prints each output join as it changes and
+        /// takes typed lines that set inputs.
+        /// </summary>
+        private static void RunModule(string ipAddress, string port, string model)
+        {
+            ModuleHost host = new ModuleHost();
+            host.Module.OutputChanged += (kind, join, value) => Console.WriteLine(kind + " output " + join + " = " + value.TrimEnd('\r', '\n'));
+            host.Start(ipAddress, port, model);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                string error = host.Command(line);
+                if (null != error)
+                    Console.WriteLine(error);
+            }
         }
 
         private static J_HTTPClient HttpClient(string[] args)

@@ -10,10 +10,12 @@ namespace Tests
 {
     static class TestSupport
     {
+        private static StringWriter _captured;
+
         public static string CaptureConsole(Action action)
         {
             TextWriter old = Console.Out;
-            StringWriter writer = new StringWriter();
+            StringWriter writer = _captured = new StringWriter();
             Console.SetOut(writer);
             try
             {
@@ -24,6 +26,12 @@ namespace Tests
                 Console.SetOut(old);
             }
             return writer.ToString();
+        }
+
+        /// <summary>Whether what CaptureConsole has caught so far holds the text.</summary>
+        public static bool CapturedContains(string text)
+        {
+            return _captured.ToString().Contains(text);
         }
 
         /// <summary>Polls until the condition holds or the time is up; returns the condition.</summary>
