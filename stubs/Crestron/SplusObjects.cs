@@ -186,11 +186,16 @@ namespace Crestron.Logos.SplusObjects
         }
     }
 
-    public class DigitalOutput : SplusOutput
+    /// <summary>A digital or analog output join; it tells the host only of a change.</summary>
+    public abstract class UShortOutput : SplusOutput
     {
+        private readonly string _kind;
         private ushort _value;
 
-        public DigitalOutput(uint join, SplusObject owner) : base(join, owner) { }
+        protected UShortOutput(string kind, uint join, SplusObject owner) : base(join, owner)
+        {
+            _kind = kind;
+        }
 
         public ushort Value
         {
@@ -200,28 +205,19 @@ namespace Crestron.Logos.SplusObjects
                 if (_value == value)
                     return;
                 _value = value;
-                Changed("digital", value.ToString());
+                Changed(_kind, value.ToString());
             }
         }
     }
 
-    public class AnalogOutput : SplusOutput
+    public class DigitalOutput : UShortOutput
     {
-        private ushort _value;
+        public DigitalOutput(uint join, SplusObject owner) : base("digital", join, owner) { }
+    }
 
-        public AnalogOutput(uint join, SplusObject owner) : base(join, owner) { }
-
-        public ushort Value
-        {
-            get { return _value; }
-            set
-            {
-                if (_value == value)
-                    return;
-                _value = value;
-                Changed("analog", value.ToString());
-            }
-        }
+    public class AnalogOutput : UShortOutput
+    {
+        public AnalogOutput(uint join, SplusObject owner) : base("analog", join, owner) { }
     }
 
     /// <summary>Every update goes out, as each is a message of its own.</summary>
