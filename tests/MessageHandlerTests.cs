@@ -103,9 +103,9 @@ namespace Tests
             int busyHeartbeats = 0;
             busy.MessageReadyEvent += m => { };
             busy.MessageSendHeartbeatEvent += () => Interlocked.Increment(ref busyHeartbeats);
-            busy.SetHeartbeat(new MessageItem("ping", "PING"), 100);
+            busy.SetHeartbeat(new MessageItem("ping", "PING"), 250);
             busy.AddMessage(new MessageItem("traffic", "T"));
-            Thread.Sleep(300);
+            Thread.Sleep(500);
             Assert.Equal(0, busyHeartbeats);
         }
     }

@@ -73,7 +73,7 @@ namespace Tests
             RunningModule module = new RunningModule("H2A", serial: true);
             module.Send("a 5 3");
             Assert.True(module.WaitFor("analog 2", "3"));
-            Assert.Equal("SET VIDEO 1 3\r\n", module.Outputs["serial 0"]);
+            Assert.True(module.WaitFor("serial 0", "SET VIDEO 1 3\r\n"));
         }
 
         [Fact]
@@ -172,8 +172,11 @@ namespace Tests
             module.Send("a 5 3");
             module.Send("a 21 2");
             Assert.True(module.WaitFor("analog 2", "3") && module.WaitFor("analog 18", "2"));
-            module.Send("d 169");
-            Thread.Sleep(200);
+            TestSupport.CaptureConsole(() =>
+            {
+                module.Send("d 169");
+                Assert.True(TestSupport.WaitUntil(() => TestSupport.CapturedContains("Switch TX: SAVE PRESET 2")));
+            });
             module.Send("a 5 1");
             module.Send("a 21 4");
             Assert.True(module.WaitFor("analog 2", "1") && module.WaitFor("analog 18", "4"));
