@@ -78,9 +78,9 @@ namespace J_MessageHandler
                     _lstMessages.RemoveAll(x => x.Tag == msgItm.Tag);
 
                 _lstMessages.Add(msgItm);
+                _debug.PrintLine("Message Added to queue: " + msgItm.Tag);
+                this.SendNextMessage(msgItm);
             }
-            _debug.PrintLine("Message Added to queue: " + msgItm.Tag);
-            this.SendNextMessage(msgItm);
         }
 
 
@@ -113,9 +113,9 @@ namespace J_MessageHandler
         public void MessageProcessed()
         {
             _retryCmd = 0;
-            if (null != _currentMessage)
+            lock (_lstMessages)
             {
-                lock (_lstMessages)
+                if (null != _currentMessage)
                 {
                     _currentMessage.DoneSending();
                     _lstMessages.Remove(_currentMessage);
@@ -194,7 +194,10 @@ namespace J_MessageHandler
             _debug.PrintLine("Aready to Send Heartbeat");
             if (null != _heartbeatMessage)
             {
-                SendNextMessage(_heartbeatMessage);
+                lock (_lstMessages)
+                {
+                    SendNextMessage(_heartbeatMessage);
+                }
             }
 
             if (null != MessageSendHeartbeatEvent)
