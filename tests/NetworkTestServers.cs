@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Security;
 using System.Net.Sockets;
@@ -116,9 +117,10 @@ namespace Tests
 
         /// <summary>
         /// Accepts one WebSocket client on the listener and answers its upgrade request with 101
-        /// and the accept key the protocol asks for; returns the stream, now carrying frames.
+        /// and the accept key the protocol asks for, followed in the same write by firstFrames;
+        /// returns the stream, now carrying frames.
         /// </summary>
-        public static async Task<(NetworkStream Stream, string Request)> AcceptWebSocket(TcpListener listener)
+        public static async Task<(NetworkStream Stream, string Request)> AcceptWebSocket(TcpListener listener, byte[] firstFrames)
         {
             TcpClient client = await listener.AcceptTcpClientAsync();
             NetworkStream stream = client.GetStream();
@@ -133,7 +135,7 @@ namespace Tests
                     key = header.Substring(18).Trim();
             }
             string accept = Convert.ToBase64String(SHA1.HashData(Encoding.ASCII.GetBytes(key + "258EAFA5-E914-47DA-95CA-C5AB0DC85B11")));
-            byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: " + accept + "\r\n\r\n");
+            byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 101 Switching Protocols\r\nUpgrade: websocket\r\nConnection: Upgrade\r\nSec-WebSocket-Accept: " + accept + "\r\n\r\n").Concat(firstFrames).ToArray();
             await stream.WriteAsync(answer, 0, answer.Length);
             return (stream, request.ToString());
         }

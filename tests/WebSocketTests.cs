@@ -13,7 +13,7 @@ namespace Tests
 {
     public class WebSocketTests
     {
-        private static (J_WebSocket Client, NetworkStream Stream, string Request, ConcurrentQueue<string> Received, ConcurrentQueue<J_Socket.J_SocketStatus> Statuses) Connect(int bufferSize)
+        private static (J_WebSocket Client, NetworkStream Stream, string Request, ConcurrentQueue<string> Received, ConcurrentQueue<J_Socket.J_SocketStatus> Statuses) Connect(int bufferSize, byte[] firstFrames)
         {
             TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -24,7 +24,7 @@ namespace Tests
             client.SocketStatusChange += (s, status) => statuses.Enqueue(status);
 
             client.ConnectTo("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port, bufferSize, "/matrix");
-            var accepted = NetworkTestServers.AcceptWebSocket(listener).Result;
+            var accepted = NetworkTestServers.AcceptWebSocket(listener, firstFrames).Result;
             listener.Stop();
             Assert.True(TestSupport.WaitUntil(() => statuses.Contains(J_Socket.J_SocketStatus.CONNECTED)));
             return (client, accepted.Stream, accepted.Request, received, statuses);
@@ -33,7 +33,8 @@ namespace Tests
         [Fact]
         public void UpgradesThenSendsMaskedFramesAndReceivesWholeMessagesOfEveryLength()
         {
-            var link = Connect(100000);
+            // A frame in the same chunk as the end of the upgrade answer is the first message.
+            var link = Connect(100000, new byte[] { 0x81, 0x05, (byte)'f', (byte)'i', (byte)'r', (byte)'s', (byte)'t' });
             WebSocket server = WebSocket.CreateFromStream(link.Stream, true, null, TimeSpan.Zero);
 
             link.Client.SendData(Encoding.ASCII.GetBytes("hello"));
@@ -58,15 +59,15 @@ namespace Tests
             server.SendAsync(Encoding.ASCII.GetBytes("ment"), WebSocketMessageType.Text, false, CancellationToken.None).Wait();
             server.SendAsync(Encoding.ASCII.GetBytes("ed"), WebSocketMessageType.Text, true, CancellationToken.None).Wait();
 
-            Assert.True(TestSupport.WaitUntil(() => link.Received.Count == 4));
-            Assert.Equal(new[] { "short", medium, large, "fragmented" }, link.Received.ToArray());
+            Assert.True(TestSupport.WaitUntil(() => link.Received.Count == 5));
+            Assert.Equal(new[] { "first", "short", medium, large, "fragmented" }, link.Received.ToArray());
             Assert.StartsWith("GET /matrix HTTP/1.1", link.Request);
         }
 
         [Fact]
         public void PingIsAnsweredPongIsReportedAndACloseFrameDisconnects()
         {
-            var link = Connect(J_Socket.DEFAULT_BUFFERSIZE);
+            var link = Connect(J_Socket.DEFAULT_BUFFERSIZE, new byte[0]);
             int pongs = 0;
             link.Client.OnPong += s => Interlocked.Increment(ref pongs);
 

@@ -8,8 +8,8 @@ namespace J_Networking
     using J_Debug;
 
     /// <summary>
-    /// Holds credentials and content type between calls; every request builds a new HttpsClient, so
-    /// no connection state is shared.
+    /// Holds credentials and content type between calls; every request builds a new HttpsClient and
+    /// disposes of it, so no connection state is shared.
     /// </summary>
     public class J_HTTPSClient
     {
@@ -60,7 +60,7 @@ namespace J_Networking
 
             try
             {
-                var client = new HttpsClient();
+                using var client = new HttpsClient();
 
                 if(null != _userName && null != _password)
                 {
@@ -73,7 +73,7 @@ namespace J_Networking
             }
             catch (HttpsException ex)
             {
-                if(404 != ex.Response.Code)
+                if(404 != ex.Response?.Code)
                 {
                     myDebugger.PrintLine("Exception: " + ex);
                 }
@@ -113,7 +113,7 @@ namespace J_Networking
             {
                 HttpsClientRequest httpRequest = new HttpsClientRequest();
 
-                HttpsClient httpClient = new HttpsClient();                
+                using HttpsClient httpClient = new HttpsClient();                
                 var urlParser = new Crestron.SimplSharp.Net.Http.UrlParser(url);
 
                 myDebugger.PrintLine("PostRequest url" + url);
@@ -151,9 +151,9 @@ namespace J_Networking
             {
                 // Unlike GET, HTTP errors including 404 go to the console rather than the debug
                 // subsystem, so they print regardless of debug settings.
-                if (404 != ex.Response.Code)
+                if (404 != ex.Response?.Code)
                 {
-                    CrestronConsole.PrintLine("Exception: " + ex.Response.Code + " " + ex);
+                    CrestronConsole.PrintLine("Exception: " + ex.Response?.Code + " " + ex);
                 }
                 else
                 {

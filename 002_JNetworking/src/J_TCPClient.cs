@@ -62,8 +62,13 @@ namespace J_Networking
         {
             myDebugger.PrintLine($"Connect to: {host}:{port} with a buffer of: {bufferSize} bytes");
 
-            // Each call builds a fresh TCPClient and handler; the previous client is not
-            // disconnected here, so callers should call Disconnect first.
+            // Each call builds a fresh TCPClient and handler; the previous client is unhooked and
+            // disposed of first, so it raises nothing more.
+            if (null != _client)
+            {
+                _client.SocketStatusChange -= this._onCrestronSocketChange;
+                _client.Dispose();
+            }
             _client = new TCPClient(host, port, bufferSize);
             _client.SocketStatusChange += new TCPClientSocketStatusChangeEventHandler(this._onCrestronSocketChange);
             // Connection completes later; state is reported only through the SocketStatusChange
@@ -152,7 +157,7 @@ namespace J_Networking
             if (J_SocketStatus.CONNECTED == result)
             {
                 // Start asynchronous receiving of bytes on this socket..
-                _client.ReceiveDataAsync(_onCrestronSocketRecieve);
+                myTCPClient.ReceiveDataAsync(_onCrestronSocketRecieve);
             }
         }
 

@@ -86,12 +86,14 @@ namespace J_Networking
 
         /// <summary>
         /// CONNECTED is raised straight after enabling the server. Receive is armed before the
-        /// status event, so datagrams can arrive while handlers run. Calling this again replaces
-        /// _client without disabling the previous one.
+        /// status event, so datagrams can arrive while handlers run. Calling this again disables
+        /// the previous server before it replaces _client.
         /// </summary>
         public override void ConnectTo(string host, int port, int bufferSize)
         {
             myDebugger.PrintLine("Connect to: " + host + ":" + port + " with a buffer of: " + bufferSize + " bytes");
+            if (null != _client)
+                _client.DisableUDPServer();
             _client = new UDPServer(host, port, bufferSize);
 
             _client.EnableUDPServer();

@@ -137,7 +137,7 @@ namespace J_Networking
 
         /// <summary>
         /// Response text is collected until the blank line that ends the HTTP headers. Any frame
-        /// bytes arriving in the same chunk are thrown away with the buffer.
+        /// bytes arriving in the same chunk are parsed as frames once the upgrade succeeds.
         /// </summary>
         private void pre_negotiated_RX(J_Socket j_Socket, byte[] theData)
         {
@@ -147,7 +147,7 @@ namespace J_Networking
             {
                 myDebugger.PrintLine("Upgrade Response: \r\n" + pre_negotiated_buffer);
                 // The handshake succeeds only if the buffer starts with this exact status line.
-                // Any other response raises DISCONNECTED but leaves the TCP link open.
+                // Any other response closes the TCP link, which raises DISCONNECTED.
                 if(0 == pre_negotiated_buffer.IndexOf("HTTP/1.1 101 Switching Protocols"))
                 {
                     // The handshake handlers are removed before the framed ones are added, so
@@ -163,9 +163,15 @@ namespace J_Networking
 
                     Raise_SocketStatusChange(this, J_Socket.J_SocketStatus.CONNECTED);
 
+                    // One ASCII character a byte, so the bytes after the headers end theData.
+                    int frameBytes = pre_negotiated_buffer.Length - pre_negotiated_buffer.IndexOf("\r\n\r\n", StringComparison.Ordinal) - 4;
+                    if (0 != frameBytes)
+                        RX(j_Socket, new ArraySegment<byte>(theData, theData.Length - frameBytes, frameBytes).ToArray());
+
                 }else
                 {
-                    Raise_SocketStatusChange(this, J_Socket.J_SocketStatus.DISCONNECTED);
+                    // pre_negotiated_ConnectionChange hands on the DISCONNECTED this raises.
+                    tcpClient.Disconnect();
 
                 }
 
@@ -301,6 +307,7 @@ namespace J_Networking
             do
             {
                 again = false;
+                masked = false;
                 if (0 == posInBuffer)
                     break;
 
@@ -498,6 +505,17 @@ namespace J_Networking
         {
             this.Path = path;
             myDebugger.PrintLine("Connect to: " + host + ":" + port + " with a buffer of: " + bufferSize + " bytes");
+            if (null != this.tcpClient)
+            {
+                // The previous link is released without events, so it cannot report on the new one.
+                this.tcpClient.SocketStatusChange -= pre_negotiated_ConnectionChange;
+                this.tcpClient.DataRX -= pre_negotiated_RX;
+                this.tcpClient.DataTX -= pre_negotiated_TX;
+                this.tcpClient.SocketStatusChange -= ConnectionChange;
+                this.tcpClient.DataRX -= RX;
+                this.tcpClient.DataTX -= TX;
+                this.tcpClient.Disconnect();
+            }
             this.RXBuffer = new byte[bufferSize];
             this.secondaryBuffer = new byte[bufferSize];
             posInSecondaryBuffer = posInBuffer = 0;

@@ -31,7 +31,7 @@ namespace Crestron.SimplSharp.CrestronSockets
     public delegate void TCPClientReceiveCallback(TCPClient myTCPClient, int numberOfBytesReceived);
     public delegate void TCPClientSendCallback(TCPClient myTCPClient, int numberOfBytesSent);
 
-    public class TCPClient
+    public class TCPClient : IDisposable
     {
         private readonly string _host;
         private TcpClient _tcp;
@@ -83,6 +83,12 @@ namespace Crestron.SimplSharp.CrestronSockets
             if (null != _tcp)
                 _tcp.Close();
             return SocketErrorCodes.SOCKET_OK;
+        }
+
+        /// <summary>The link is all this client holds, so disposing of it closes the link.</summary>
+        public void Dispose()
+        {
+            DisconnectFromServer();
         }
 
         public SocketErrorCodes ReceiveDataAsync(TCPClientReceiveCallback callback)

@@ -66,7 +66,7 @@ namespace Crestron.SimplSharp.Net.Https
         public HttpsClientResponse Response { get; private set; }
     }
 
-    public class HttpsClient
+    public class HttpsClient : IDisposable
     {
         public string UserName { get; set; }
         public string Password { get; set; }
@@ -88,6 +88,11 @@ namespace Crestron.SimplSharp.Net.Https
             if (answer.Code >= 400)
                 throw new HttpsException("HTTPS " + answer.Code, response);
             return response;
+        }
+
+        /// <summary>Each Dispatch closes its own connection when it ends, so nothing is left to release.</summary>
+        public void Dispose()
+        {
         }
     }
 }
