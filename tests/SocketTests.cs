@@ -96,6 +96,15 @@ namespace Tests
 
             Assert.Equal(new[] { 3, 3 }, sent.ToArray());
             Assert.Equal(new[] { J_Socket.J_SocketStatus.CONNECTED, J_Socket.J_SocketStatus.DISCONNECTED }, statuses.ToArray());
+
+            // A port that another socket holds cannot be enabled, and that is not reported as CONNECTED.
+            UdpClient holder = new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.2"), 0));
+            J_UDP refused = new J_UDP();
+            J_Socket.J_SocketStatus refusedStatus = J_Socket.J_SocketStatus.CONNECTING;
+            refused.SocketStatusChange += (s, status) => refusedStatus = status;
+            refused.ConnectTo("127.0.0.2", ((IPEndPoint)holder.Client.LocalEndPoint).Port);
+            holder.Close();
+            Assert.Equal(J_Socket.J_SocketStatus.DISCONNECTED, refusedStatus);
         }
     }
 }

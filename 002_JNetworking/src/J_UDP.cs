@@ -85,9 +85,9 @@ namespace J_Networking
         #endregion Properties
 
         /// <summary>
-        /// CONNECTED is raised straight after enabling the server. Receive is armed before the
-        /// status event, so datagrams can arrive while handlers run. Calling this again disables
-        /// the previous server before it replaces _client.
+        /// CONNECTED is raised straight after enabling the server, DISCONNECTED when it could not
+        /// be enabled. Receive is armed before the status event, so datagrams can arrive while
+        /// handlers run. Calling this again disables the previous server before it replaces _client.
         /// </summary>
         public override void ConnectTo(string host, int port, int bufferSize)
         {
@@ -101,7 +101,7 @@ namespace J_Networking
             // One receive is armed here; the callback re-arms itself for each following datagram.
             _client.ReceiveDataAsync(new UDPServerReceiveCallback(_onCrestronSocketRecieve));
 
-            this.Raise_SocketStatusChange(this, J_SocketStatus.CONNECTED);
+            this.Raise_SocketStatusChange(this, IsConnected ? J_SocketStatus.CONNECTED : J_SocketStatus.DISCONNECTED);
 
         }
 
