@@ -17,6 +17,7 @@ namespace Tests
             TextWriter old = Console.Out;
             StringWriter writer = _captured = new StringWriter();
             Console.SetOut(writer);
+            TextWriter synchronized = Console.Out;
             try
             {
                 action();
@@ -25,13 +26,21 @@ namespace Tests
             {
                 Console.SetOut(old);
             }
-            return writer.ToString();
+            lock (synchronized)
+            {
+                return writer.ToString();
+            }
         }
 
         /// <summary>Whether what CaptureConsole has caught so far holds the text.</summary>
         public static bool CapturedContains(string text)
         {
-            return _captured.ToString().Contains(text);
+            // Console.SetOut wraps the writer in one that locks on itself for each write, so
+            // other threads' prints can't change the text while it is read.
+            lock (Console.Out)
+            {
+                return _captured.ToString().Contains(text);
+            }
         }
 
         /// <summary>Polls until the condition holds or the time is up; returns the condition.</summary>

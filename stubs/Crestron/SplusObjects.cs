@@ -191,6 +191,7 @@ namespace Crestron.Logos.SplusObjects
     {
         private readonly string _kind;
         private ushort _value;
+        private readonly object _valueLock = new object();
 
         protected UShortOutput(string kind, uint join, SplusObject owner) : base(join, owner)
         {
@@ -202,10 +203,15 @@ namespace Crestron.Logos.SplusObjects
             get { return _value; }
             set
             {
-                if (_value == value)
-                    return;
-                _value = value;
-                Changed(_kind, value.ToString());
+                // The host's pushes and the C# half's delegates run on different threads; the lock
+                // keeps the value held and the last change told to the host the same.
+                lock (_valueLock)
+                {
+                    if (_value == value)
+                        return;
+                    _value = value;
+                    Changed(_kind, value.ToString());
+                }
             }
         }
     }
