@@ -11,13 +11,14 @@ namespace Tests
     static class TestSupport
     {
         private static StringWriter _captured;
+        private static TextWriter _capturedSynchronized;
 
         public static string CaptureConsole(Action action)
         {
             TextWriter old = Console.Out;
             StringWriter writer = _captured = new StringWriter();
             Console.SetOut(writer);
-            TextWriter synchronized = Console.Out;
+            _capturedSynchronized = Console.Out;
             try
             {
                 action();
@@ -26,20 +27,24 @@ namespace Tests
             {
                 Console.SetOut(old);
             }
-            lock (synchronized)
-            {
-                return writer.ToString();
-            }
+            return CapturedText();
         }
 
         /// <summary>Whether what CaptureConsole has caught so far holds the text.</summary>
         public static bool CapturedContains(string text)
         {
-            // Console.SetOut wraps the writer in one that locks on itself for each write, so
-            // other threads' prints can't change the text while it is read.
-            lock (Console.Out)
+            return CapturedText().Contains(text);
+        }
+
+        /// <summary>
+        /// Console.SetOut wraps the writer in one that locks on itself for each write, so the text
+        /// is read under that lock while other threads may still print.
+        /// </summary>
+        private static string CapturedText()
+        {
+            lock (_capturedSynchronized)
             {
-                return _captured.ToString().Contains(text);
+                return _captured.ToString();
             }
         }
 
