@@ -101,7 +101,7 @@ namespace J_Networking
             SocketErrorCodes errors = _client.SendData(theData, theData.Length);
             // TX reports the full length on success and 0 on any error code, never a partial
             // count.
-            if ((int)SocketErrorCodes.SOCKET_OK == (int)errors)
+            if (SocketErrorCodes.SOCKET_OK == errors)
             {
                 theResult = theData.Length;
             }
@@ -117,7 +117,7 @@ namespace J_Networking
             myDebugger.PrintLine($"Attempting asynchronous send of {theData.Length} bytes");
 
             SocketErrorCodes errors = _client.SendDataAsync(theData, theData.Length, _onCrestronSocketSend);
-            if ((int)SocketErrorCodes.SOCKET_OK != (int)errors)
+            if (SocketErrorCodes.SOCKET_OK != errors)
                 success = false;
 
             // On success TX is raised later from _onCrestronSocketSend, so exactly one TX event
