@@ -16,7 +16,6 @@ namespace J_Networking
         string Path = "";
         byte[] RXBuffer;
         byte[] secondaryBuffer;
-        byte[] fullyParsedData;
 
         int posInBuffer;
         int posInSecondaryBuffer;
@@ -96,10 +95,6 @@ namespace J_Networking
         }
         #region Event Handlers
         string pre_negotiated_buffer = "";
-        /// <summary>
-        /// This field is unused; ToWebSocketPacket declares a local of the same name.
-        /// </summary>
-        byte[] headerBytes = new byte[36];
 
         private void pre_negotiated_ConnectionChange(J_Socket j_Socket, J_Socket.J_SocketStatus clientSocketStatus)
         {
@@ -473,10 +468,10 @@ namespace J_Networking
                         }
 
 
-                        int j1 = offset + payloadLength;
+                        int frameEnd = offset + payloadLength;
                         // The consumed frame is shifted out so the next frame starts at index 0.
-                        Array.Copy(RXBuffer, j1, RXBuffer, 0, posInBuffer - j1);
-                        posInBuffer -= (offset + (int)payloadLength);
+                        Array.Copy(RXBuffer, frameEnd, RXBuffer, 0, posInBuffer - frameEnd);
+                        posInBuffer -= (offset + payloadLength);
                         if(posInBuffer != 0)
                             again = true;
                     }
@@ -485,7 +480,6 @@ namespace J_Networking
                 if (0 != returnBuffer.Length)
                 {
                     Raise_RX(this, returnBuffer);
-                    this.fullyParsedData = new byte[] { };
                 }
                 returnBuffer = new byte[] { };
             } while (again);
