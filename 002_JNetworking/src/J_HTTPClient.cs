@@ -118,7 +118,6 @@ namespace J_Networking
 
                 HttpClientRequest poster = new HttpClientRequest();
                 HttpClient httpClient = new HttpClient();
-                UrlParser u = new UrlParser(url);
                 CrestronConsole.PrintLine("PostRequest url" + url);
                 if (null != headers)
                 {

@@ -114,7 +114,6 @@ namespace J_Networking
                 HttpsClientRequest httpRequest = new HttpsClientRequest();
 
                 using HttpsClient httpClient = new HttpsClient();                
-                var urlParser = new Crestron.SimplSharp.Net.Http.UrlParser(url);
 
                 myDebugger.PrintLine("PostRequest url" + url);
                 myDebugger.PrintLine("PostRequest postData" + postData);
