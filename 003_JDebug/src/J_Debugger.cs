@@ -114,7 +114,7 @@ namespace J_Debug
                     // The key list is copied before the loop because EnableSystem and
                     // DisableSystem write to the dictionary, and writing through the live key view
                     // while enumerating it can throw.
-                    string[] names = _allSystems.Keys.Select(s => s).ToArray();
+                    string[] names = _allSystems.Keys.ToArray();
 
                     if (command[2] == "-on")
                     {
