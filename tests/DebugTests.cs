@@ -8,13 +8,13 @@ namespace Tests
         [Fact]
         public void EnabledChannelPrintsWithNameAndTicksAndDisabledOneIsSilent()
         {
-            J_Debugger.J_DebugSystem channel = J_Debugger.CreateSubSystem("JobOne");
+            J_Debugger.J_DebugSystem channel = J_Debugger.CreateSubSystem("ShownChannel");
             string silent = TestSupport.CaptureConsole(() => channel.PrintLine("hidden text"));
-            J_Debugger.EnableSystem("JobOne");
+            J_Debugger.EnableSystem("ShownChannel");
             string shown = TestSupport.CaptureConsole(() => channel.PrintLine("shown text"));
 
             Assert.DoesNotContain("hidden text", silent);
-            Assert.Matches(@"JobOne \(-?\d+\): shown text", shown);
+            Assert.Matches(@"ShownChannel \(-?\d+\): shown text", shown);
         }
 
         [Fact]

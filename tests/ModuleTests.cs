@@ -205,16 +205,16 @@ namespace Tests
         public void ConsoleCommandSwitchesEveryDebugChannelOn()
         {
             RunningModule module = new RunningModule("H2A", serial: true);
-            J_Debugger.J_DebugSystem channel = J_Debugger.CreateSubSystem("ModuleJobTwenty");
+            J_Debugger.J_DebugSystem channel = J_Debugger.CreateSubSystem("ModuleHeardChannel");
             try
             {
                 string console = TestSupport.CaptureConsole(() =>
                 {
                     module.Send("s 1 dalvarix -all -on");
-                    Assert.True(TestSupport.WaitUntil(() => TestSupport.CapturedContains("Enabling - ModuleJobTwenty")));
+                    Assert.True(TestSupport.WaitUntil(() => TestSupport.CapturedContains("Enabling - ModuleHeardChannel")));
                     channel.PrintLine("now heard");
                 });
-                Assert.Contains("ModuleJobTwenty", console);
+                Assert.Contains("ModuleHeardChannel", console);
                 Assert.Contains("now heard", console);
             }
             finally
