@@ -471,7 +471,7 @@ namespace J_Networking
                         int frameEnd = offset + payloadLength;
                         // The consumed frame is shifted out so the next frame starts at index 0.
                         Array.Copy(RXBuffer, frameEnd, RXBuffer, 0, posInBuffer - frameEnd);
-                        posInBuffer -= (offset + payloadLength);
+                        posInBuffer -= frameEnd;
                         if(posInBuffer != 0)
                             again = true;
                     }
